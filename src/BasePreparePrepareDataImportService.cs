@@ -50,7 +50,7 @@ public abstract class BasePreparePrepareDataImportService<TView> : IPrepareDataI
         return dataSet.Tables[TableName] ?? new DataTable();
     }
 
-    public (List<ValidationFailure> Failures, List<TView> Records) PrepareData(Stream stream)
+    public (List<ValidationFailure> ValidationResults, List<TView> Models) PrepareData(Stream stream)
     {
         stream.Seek(0, SeekOrigin.Begin);
 

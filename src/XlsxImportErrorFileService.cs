@@ -77,7 +77,7 @@ namespace Norrador.Core.DataImport
                         continue;
                     }
 
-                    var errorMessages = record.ValidationResult.Errors
+                    var errorMessages = record.GetValidationFailures()
                         .Select(x => x.ErrorMessage)
                         .ToList();
 

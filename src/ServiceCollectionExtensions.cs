@@ -1,5 +1,7 @@
+using System.Text;
 using FluentValidation;
 using JetBrains.Annotations;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -41,6 +43,12 @@ namespace Norrador.Core.DataImport
             services.TryAddScoped<IDataImportPipeline<TView, TId>, DataImportPipeline<TView, TId>>();
             services.TryAddScoped<PreparePrepareDataImportServiceFactory<TView>>();
             services.TryAddScoped<ImportErrorFileServiceFactory<TView>>();
+            services.TryAddScoped<IValidator<IFormFile>, FormFileValidator>();
+            // Transient: one instance holds the result of one row.
+            services.TryAddTransient<IDataRowValidator, DataRowValidator>();
+
+            // ExcelDataReader needs the code pages (1252 and others) that .NET leaves out by default.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
             // Plain Add on purpose: both the Xlsx and the Csv implementation must stay registered
             // side by side, and consumers tell them apart by ImportFileType.

@@ -40,6 +40,7 @@ namespace Norrador.Core.DataImport
             // The copy must be writable and seekable for OpenXml to edit it, and it leaves the
             // caller's stream unchanged.
             using var errorFileStream = new MemoryStream();
+            originalFileStream.Seek(0, SeekOrigin.Begin);
             await originalFileStream.CopyToAsync(errorFileStream, token);
 
             // The changes are saved when the document is disposed, so ToArray has to run after
@@ -67,9 +68,9 @@ namespace Norrador.Core.DataImport
 
                 foreach (var sheetRow in sheetData.Elements<Row>().Skip(1))
                 {
-                    // Records are matched to sheet rows by RowIndex. A row with no RowIndex maps
-                    // to 0.
-                    var rowNumber = (int)(sheetRow.RowIndex?.Value ?? 0);
+                    // RowNumber counts sheet rows from 0, so a record matches the sheet row whose
+                    // 1-based RowIndex is one more. A row with no RowIndex maps to -1.
+                    var rowNumber = (int)(sheetRow.RowIndex?.Value ?? 0) - 1;
                     var record = records.FirstOrDefault(x => x.RowNumber == rowNumber);
                     // Sheet rows with no matching record are left without an error cell.
                     if (record is null)

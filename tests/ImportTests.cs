@@ -1,3 +1,5 @@
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
 using FluentValidation;
 using Microsoft.Extensions.DependencyInjection;
 using Norrador.Core.DataImport.Example;
@@ -30,6 +32,28 @@ public class ImportTests
         Assert.Equal(2, await host.ImportAsync(workbook, "products.xlsx"));
         Assert.Equal(new[] { ("A-1", "Стол", 3, 1), ("A-2", "Стул", 10, 2) },
             host.Products.Products.Values.Select(x => (x.Code, x.Name, x.Quantity ?? 0, x.RowNumber)));
+    }
+
+    [Fact]
+    public async Task ImportAsync_XlsxWithFaultyRows_StoresWorkbookWithEachRowsMessagesOnThatRow()
+    {
+        using var host = new ImportHost();
+        var workbook = Workbook.Create("Данные", Header,
+            new object?[] { null, "Стол", 0 }, new object?[] { "A-2", "Стул", 10 }, new object?[] { "A-3", "Шкаф", -1 });
+
+        var exception = await Assert.ThrowsAsync<ValidationException>(() => host.ImportAsync(workbook, "products.xlsx"));
+
+        Assert.Equal("Успешно загружено 1 из 3 записей", Failure(exception, "partDataIncorrect"));
+        using var errors = SpreadsheetDocument.Open(Failure(exception, "errorFileLink"), false);
+        var rows = errors.WorkbookPart!.WorksheetParts.Single().Worksheet.Descendants<Row>()
+            .ToDictionary(x => x.RowIndex!.Value, x => x.Elements<Cell>().Last().InnerText);
+        Assert.Equal(new Dictionary<uint, string>
+        {
+            [1] = "Список ошибок",
+            [2] = "Не заполнены обязательные поля: 'Артикул'" + Environment.NewLine + "Количество должно быть целым числом больше нуля",
+            [3] = "",
+            [4] = "Количество должно быть целым числом больше нуля",
+        }, rows);
     }
 
     [Fact]

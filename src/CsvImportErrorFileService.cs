@@ -52,9 +52,9 @@ public class CsvImportErrorFileService<TView> : IImportErrorFileService<TView> w
                 records[i - 1].GetValidationFailures().Select(x => x.ErrorMessage)
             );
 
-            // Messages are joined with newlines and wrapped in quotes so that they stay in a
+            // Messages are joined with newlines; the writer quotes such a cell, so they stay in a
             // single cell.
-            row.Add("\"" + combinedErrors + "\"");
+            row.Add(combinedErrors);
 
             rows.Add(row.ToArray());
         }

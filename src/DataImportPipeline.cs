@@ -90,7 +90,7 @@ public sealed class DataImportPipeline<TView, TId> : IDataImportPipeline<TView, 
 
     private async Task<MemoryStream> DownloadFileToMemoryAsync(FileDefinitionV1Dto importFileDefinition, string importStorageDirectory, CancellationToken token)
     {
-        var stream = await _fileStorageClient.DownloadAsync(
+        await using var stream = await _fileStorageClient.DownloadAsync(
             new DownloadParameters
             {
                 FileId = importFileDefinition.FileId,

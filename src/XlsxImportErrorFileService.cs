@@ -66,6 +66,15 @@ namespace Norrador.Core.DataImport
                         InlineString = new InlineString(new Text(Errors)),
                     });
 
+                // Rows with records passed the header check, so the header holds the template's
+                // columns from A and the error column is the next one. Data rows do not store
+                // their empty trailing cells, so their error cells name that column.
+                var errorColumn = string.Empty;
+                for (var number = _viewDefinitionService.GetOrderedColumnHeaders().Count + 1; number > 0; number = (number - 1) / 26)
+                {
+                    errorColumn = (char)('A' + (number - 1) % 26) + errorColumn;
+                }
+
                 foreach (var sheetRow in sheetData.Elements<Row>().Skip(1))
                 {
                     // RowNumber counts sheet rows from 0, so a record matches the sheet row whose
@@ -85,6 +94,7 @@ namespace Norrador.Core.DataImport
                     sheetRow.Append(
                         new Cell
                         {
+                            CellReference = errorColumn + sheetRow.RowIndex!.Value,
                             DataType = CellValues.InlineString,
                             InlineString = new InlineString(new Text(string.Join(Environment.NewLine, errorMessages))),
                         });

@@ -39,20 +39,20 @@ public class ImportTests
     {
         using var host = new ImportHost();
         var workbook = Workbook.Create("Данные", Header,
-            new object?[] { null, "Стол", 0 }, new object?[] { "A-2", "Стул", 10 }, new object?[] { "A-3", "Шкаф", -1 });
+            new object?[] { null, "Стол", 0 }, new object?[] { "A-2", "Стул", 10 }, new object?[] { "A-3", "Шкаф", null });
 
         var exception = await Assert.ThrowsAsync<ValidationException>(() => host.ImportAsync(workbook, "products.xlsx"));
 
         Assert.Equal("Успешно загружено 1 из 3 записей", Failure(exception, "partDataIncorrect"));
         using var errors = SpreadsheetDocument.Open(Failure(exception, "errorFileLink"), false);
         var rows = errors.WorkbookPart!.WorksheetParts.Single().Worksheet.Descendants<Row>()
-            .ToDictionary(x => x.RowIndex!.Value, x => x.Elements<Cell>().Last().InnerText);
-        Assert.Equal(new Dictionary<uint, string>
+            .ToDictionary(x => x.RowIndex!.Value, x => (x.Elements<Cell>().Last().CellReference?.Value, x.Elements<Cell>().Last().InnerText));
+        Assert.Equal(new Dictionary<uint, (string?, string)>
         {
-            [1] = "Список ошибок",
-            [2] = "Не заполнены обязательные поля: 'Артикул'" + Environment.NewLine + "Количество должно быть целым числом больше нуля",
-            [3] = "",
-            [4] = "Количество должно быть целым числом больше нуля",
+            [1] = (null, "Список ошибок"),
+            [2] = ("D2", "Не заполнены обязательные поля: 'Артикул'" + Environment.NewLine + "Количество должно быть целым числом больше нуля"),
+            [3] = ("D3", ""),
+            [4] = ("D4", "Количество должно быть целым числом больше нуля"),
         }, rows);
     }
 
@@ -78,9 +78,9 @@ public class ImportTests
         Assert.Equal(new[]
         {
             ImportHost.Header + ";Список ошибок",
-            ";Стол;3;\"Не заполнены обязательные поля: 'Артикул'\"",
-            "A-2;Стул;10;\"\"",
-            "A-3;Шкаф;-1;\"Количество должно быть целым числом больше нуля\"",
+            ";Стол;3;Не заполнены обязательные поля: 'Артикул'",
+            "A-2;Стул;10;",
+            "A-3;Шкаф;-1;Количество должно быть целым числом больше нуля",
         }, File.ReadAllLines(link));
     }
 

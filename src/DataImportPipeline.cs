@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using FluentValidation;
+using FluentValidation.Results;
 using JetBrains.Annotations;
 using Microsoft.AspNetCore.Http;
 using Norrador.Core.DataImport.Models;
@@ -133,11 +134,9 @@ public sealed class DataImportPipeline<TView, TId> : IDataImportPipeline<TView, 
         // Only .xlsx and .csv are accepted, lowercase only; anything else throws.
         var supportedType = GetImportType(Path.GetExtension(importFileName));
 
-        var preparedData = _prepareDataImportServiceFactory
+        var (failures, records) = _prepareDataImportServiceFactory
             .Create(supportedType)
             .PrepareData(importFileStream);
-
-        var (failures, records) = preparedData;
 
         // All records, including invalid ones, go to the business handler, which decides which to
         // import.
@@ -147,12 +146,12 @@ public sealed class DataImportPipeline<TView, TId> : IDataImportPipeline<TView, 
         // 5".
         if (!importedRecordIds.Any())
         {
-            failures.Add(new FluentValidation.Results.ValidationFailure("allDataIncorrect",
+            failures.Add(new ValidationFailure("allDataIncorrect",
                 "Проверьте корректность данных в файле"));
         }
         else if (importedRecordIds.Count != records.Count)
         {
-            failures.Add(new FluentValidation.Results.ValidationFailure("partDataIncorrect",
+            failures.Add(new ValidationFailure("partDataIncorrect",
                 $"Успешно загружено {importedRecordIds.Count} из {records.Count} записей"));
         }
 
@@ -165,7 +164,7 @@ public sealed class DataImportPipeline<TView, TId> : IDataImportPipeline<TView, 
                 .CreateFileWithErrorsAsync(importFileStream, records, errorShareDirectory, token)
                 .ConfigureAwait(false);
 
-            failures.Add(new FluentValidation.Results.ValidationFailure("errorFileLink",
+            failures.Add(new ValidationFailure("errorFileLink",
                 fileWithErrorsCreateResult.Link));
         }
 

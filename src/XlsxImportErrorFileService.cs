@@ -2,7 +2,6 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Norrador.Core.FileStorage.Version1;
-using IFileStorageClientV1 = Norrador.Core.FileStorage.Version1.IFileStorageClientV1;
 
 namespace Norrador.Core.DataImport
 {
@@ -50,7 +49,7 @@ namespace Norrador.Core.DataImport
                 var workbookPart = spreadsheetDocument.WorkbookPart!;
                 // First throws if no sheet carries DataSheetName.
                 var sheet = workbookPart.Workbook.Descendants<Sheet>()
-                    .First(x => (string?)x.Name == _viewDefinitionService.DataSheetName);
+                    .First(x => x.Name == _viewDefinitionService.DataSheetName);
 
                 var worksheetPart = (WorksheetPart)workbookPart.GetPartById(sheet.Id!);
                 var worksheet = worksheetPart.Worksheet;

@@ -12,11 +12,10 @@ namespace Norrador.Core.DataImport.Models
     {
         private SignedFileModel(FileDefinitionV1Dto fileDefinition)
         {
-            var id = fileDefinition.FileId;
             if (fileDefinition.Signatures.IsNullOrEmpty())
             {
                 // A file without signatures is reported as a validation error.
-                throw $"Файл в ФХ по идентификатору [{id}] не содержит подписей!"
+                throw $"Файл в ФХ по идентификатору [{fileDefinition.FileId}] не содержит подписей!"
                     .CreateValidationException();
             }
 

@@ -89,33 +89,33 @@ public abstract class BasePreparePrepareDataImportService<TView> : IPrepareDataI
         // Row numbers start at HeaderRowCount, so with one header row the first data row is
         // numbered 1.
         var rowsToHandle = GetRowsWithoutHeader(dataSheet)
-            .Select((dataRow, index) => (dataRow, index + _viewDefinitionService.HeaderRowCount))
+            .Select((dataRow, index) => (dataRow, rowNumber: index + _viewDefinitionService.HeaderRowCount))
             .ToArray();
 
         // Deferred until AddRange, so every row is validated at that point.
         var result = rowsToHandle.Select(x =>
-            RowHandle(x.Item1, x.Item2));
+            RowHandle(x.dataRow, x.rowNumber));
 
         records.AddRange(result);
 
         return (failures, records);
     }
 
-    private TView RowHandle(DataRow reader, int rowNumber)
+    private TView RowHandle(DataRow dataRow, int rowNumber)
     {
-        TView record = _viewDefinitionService.FillRecord(reader, rowNumber);
+        TView record = _viewDefinitionService.FillRecord(dataRow, rowNumber);
 
         // Required cells are found by column position; a null, DBNull or blank cell counts as
         // unfilled.
-        var prepareRequiredFieldsCheck = _viewDefinitionService.GetOrderedColumnHeaders()
-            .Select((item, index) => (item, index)).Where(x => x.Item1.IsRequired)
-            .Where(x => reader.ItemArray[x.index]?.ToString().IsNullOrWhiteSpace() ?? true)
-            .Select(x => x.Item1)
+        var unfilledRequiredCells = _viewDefinitionService.GetOrderedColumnHeaders()
+            .Select((item, index) => (item, index)).Where(x => x.item.IsRequired)
+            .Where(x => dataRow.ItemArray[x.index]?.ToString().IsNullOrWhiteSpace() ?? true)
+            .Select(x => x.item)
             .ToList();
 
-        if (prepareRequiredFieldsCheck.Any())
+        if (unfilledRequiredCells.Any())
         {
-            var exceptionMessage = BuildRequiredFieldsNotFilledMessage(prepareRequiredFieldsCheck);
+            var exceptionMessage = BuildRequiredFieldsNotFilledMessage(unfilledRequiredCells);
             record.SetBusinessValidationFailure(
                 new ValidationFailure($"row {rowNumber}", exceptionMessage));
         }
@@ -154,30 +154,30 @@ public abstract class BasePreparePrepareDataImportService<TView> : IPrepareDataI
         return exceptionMessageBuilder.ToString();
     }
 
-    private void HeaderValidation(DataRow headerRow, ICollection<ValidationFailure> validationExceptions)
+    private void HeaderValidation(DataRow headerRow, ICollection<ValidationFailure> failures)
     {
         // Counts only non-empty header cells, so a blank header cell makes the count differ from
         // the template.
-        int headerRowLenth = headerRow.ItemArray.Count(x => x is not DBNull);
+        int headerRowLength = headerRow.ItemArray.Count(x => x is not DBNull);
 
         int headersCount = _viewDefinitionService.GetOrderedColumnHeaders().Count;
-        if (!headerRowLenth.Equals(headersCount))
+        if (!headerRowLength.Equals(headersCount))
         {
-            validationExceptions.Add(new ValidationFailure("headers", "Файл не соответствует шаблону"));
+            failures.Add(new ValidationFailure("headers", "Файл не соответствует шаблону"));
             return;
         }
 
         // Names are compared in order, case-insensitively and ignoring surrounding spaces.
-        var hasWrongHeader = Enumerable.Range(0, headerRowLenth)
+        var hasWrongHeader = Enumerable.Range(0, headerRowLength)
             .Select(i => new { i, header = _viewDefinitionService.GetOrderedColumnHeaders()[i] })
-            .Select(i => headerRow[i.i].ToString()!.ToLowerInvariant().Trim()
-                .Equals(i.header.HeaderName.ToLowerInvariant().Trim()))
+            .Select(x => headerRow[x.i].ToString()!.ToLowerInvariant().Trim()
+                .Equals(x.header.HeaderName.ToLowerInvariant().Trim()))
             .Select(isEquals => !isEquals)
             .Any(isWrong => isWrong);
 
         if (hasWrongHeader)
         {
-            validationExceptions.Add(new ValidationFailure("headers", "Файл не соответствует шаблону"));
+            failures.Add(new ValidationFailure("headers", "Файл не соответствует шаблону"));
         }
     }
 

@@ -21,11 +21,11 @@ public static class CsvHelper
         // The writer is not disposed, so the stream stays open; it is left at its end and callers
         // must rewind it.
         Stream stream = new MemoryStream();
-        var csvWriter = new StreamWriter(stream);
+        var streamWriter = new StreamWriter(stream);
         var records = rowsData?.ToArray() ?? ArraySegment<string[]>.Empty;
         var csvText = CsvWriter.WriteToText(headers?.ToArray() ?? Array.Empty<string>(), records, Delimiter);
-        csvWriter.WriteLine(csvText);
-        csvWriter.Flush();
+        streamWriter.WriteLine(csvText);
+        streamWriter.Flush();
         return stream;
     }
 

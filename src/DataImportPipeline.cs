@@ -108,7 +108,7 @@ public sealed class DataImportPipeline<TView, TId> : IDataImportPipeline<TView, 
 
     private async Task<FileDefinitionV1Dto> GetImportFileDefinitionAsync(Guid signedFileId, string importStorageDirectory, CancellationToken token)
     {
-        var importFileDefinition = await _fileStorageClient.GetInfoAsync(new GetInfoRequest
+        var getInfoResponse = await _fileStorageClient.GetInfoAsync(new GetInfoRequest
         {
             Filter = new ListFilterDto
             {
@@ -121,12 +121,12 @@ public sealed class DataImportPipeline<TView, TId> : IDataImportPipeline<TView, 
         }, token);
 
         // No match means the file is absent in that directory or not visible to the options user.
-        if (importFileDefinition.Items.IsNullOrEmpty())
+        if (getInfoResponse.Items.IsNullOrEmpty())
         {
             throw ExceptionExtensions.CreateValidationException($"Импортируемый файл с id=[{signedFileId}] в директории [{importStorageDirectory}]");
         }
 
-        return importFileDefinition.Items.First();
+        return getInfoResponse.Items.First();
     }
 
     private async Task<IReadOnlyCollection<TId>> ProcessImportAsync(Stream importFileStream, string importFileName, string errorShareDirectory, CancellationToken token)
